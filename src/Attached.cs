@@ -1,6 +1,6 @@
 using System.IO;
 
-namespace ExGPG
+namespace ExGPG.Model
 {
     public abstract class Attached
     {

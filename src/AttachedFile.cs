@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
-namespace ExGPG
+namespace ExGPG.Model
 {
     public class AttachedFile : Attached
     {

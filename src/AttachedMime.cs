@@ -1,7 +1,7 @@
 using System.IO;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
-namespace ExGPG
+namespace ExGPG.Model
 {
     public class AttachedMime : Attached
     {

@@ -3,7 +3,7 @@ using System.Linq;
 using System.IO;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
-namespace ExGPG
+namespace ExGPG.Handlers
 {
     public class AttachementEncryptedHandler : MailHandler
     {

@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Collections;
+using ExGPG.Utility;
 
-namespace ExGPG
+namespace ExGPG.Model
 {
     public class MimeItem
     {

@@ -56,28 +56,6 @@ namespace ExGPG
         LineFeed
     }
 
-    /// <summary>
-    /// Results range from failure through signature checks to success, with user cancellation kept
-    /// apart from Error.
-    /// </summary>
-    public enum GpgResult
-    {
-        Error,
-        /// <summary>
-        /// The signature could not be checked at all, which differs from BadSignature, where it was
-        /// checked and failed.
-        /// </summary>
-        CannotCheckSignature,
-        BadSignature,
-        GoodSignature,
-        /// <summary>
-        /// The signature checked out, but the key or signature has expired.
-        /// </summary>
-        GoodSignatureExpired,
-        Success,
-        Canceled
-    }
-
     public enum ContentType
     {
         /// <summary>

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using Outlook = Microsoft.Office.Interop.Outlook;
 using System.Xml.Serialization;
+using ExGPG.Model;
 
 namespace ExGPG
 {
