@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Runtime.InteropServices;
+using ExGPG.Model;
 
 using Office = Microsoft.Office.Core;
 using Outlook = Microsoft.Office.Interop.Outlook;
@@ -291,7 +292,7 @@ namespace ExGPG
 
             switch (GpgConst.GetResult(gnuPG.ErrorString))
             {
-                case GpgResult.Okay:
+                case GpgResult.Success:
                     break;
                 case GpgResult.Error:
                     MessageBox.Show("Error encrypting message" + Environment.NewLine + gnuPG.ErrorString, "ExGPG", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -390,7 +391,7 @@ namespace ExGPG
 
             switch (GpgConst.GetResult(gnuPG.ErrorString))
             {
-                case GpgResult.Okay:
+                case GpgResult.Success:
                     break;
                 case GpgResult.Error:
                     MessageBox.Show("Error encrypting message" + Environment.NewLine + gnuPG.ErrorString, "ExGPG", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -403,6 +404,22 @@ namespace ExGPG
             // Attachments are signed only after the body signature succeeded, and any attachment
             // failure makes the whole send fail.
             return SignAttachements(item);
+        }
+
+        private void ThisAddIn_Startup(object sender, System.EventArgs e)
+        {
+            this.Application.ItemLoad += new Outlook.ApplicationEvents_11_ItemLoadEventHandler(Application_ItemLoad);
+            this.Application.ItemSend += new Outlook.ApplicationEvents_11_ItemSendEventHandler(Application_ItemSend);
+
+            Office.CommandBarPopup toolsMenu = (Office.CommandBarPopup)this.Application.ActiveExplorer().CommandBars["Menu Bar"].Controls["Tools"];
+
+            exGpgOptionsMenuItem = (Office.CommandBarButton)toolsMenu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
+            exGpgOptionsMenuItem.Caption = "ExGPG Options";
+            exGpgOptionsMenuItem.Click += new Office._CommandBarButtonEvents_ClickEventHandler(exGpgOptionsMenuItem_Click);
+
+            kleopatraMenuItem = (Office.CommandBarButton)toolsMenu.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
+            kleopatraMenuItem.Caption = "Kleopatra";
+            kleopatraMenuItem.Click += new Office._CommandBarButtonEvents_ClickEventHandler(kleopatraMenuItem_Click);
         }
 
         private void ThisAddIn_Shutdown(object sender, System.EventArgs e)
