@@ -326,6 +326,7 @@ namespace ExGPG
                 File.WriteAllText(outputPath, Encoding.Default.GetString(Encoding.GetEncoding(850).GetBytes(output)));
                 item.Attachments.Add(outputPath, Outlook.OlAttachmentType.olByValue, 1, "encrypted.asc");
                 File.Delete(outputPath);
+                item.Body = string.Empty;
 
                 foreach (Outlook.Attachment attachment in attachmentList)
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -32,6 +33,11 @@ namespace ExGPG.Tests
         public readonly string CarolHome;
         public readonly string AliceKeyId;
 
+        /// <summary>The message boxes shown, each answered with MessageAnswer where it has that button, else OK.</summary>
+        public readonly List<string> Messages = new List<string>();
+        public string MessageAnswer;
+        private readonly Dialogs _messageBoxes;
+
         public AddInFixture()
         {
             Root = AppDomain.CurrentDomain.BaseDirectory;
@@ -41,9 +47,10 @@ namespace ExGPG.Tests
             AliceHome = NewHome("alice");
             BobHome = NewHome("bob");
             CarolHome = NewHome("carol");
-            File.WriteAllText(Path.Combine(Work, "bob.asc"), Gpg(BobHome, "--armor --export bob@example.org", null));
-            Gpg(AliceHome, "--import \"" + Path.Combine(Work, "bob.asc") + "\"", null);
-            Gpg(AliceHome, "--quick-lsign-key bob@example.org", null);
+            Gpg(AliceHome, "--import", Gpg(BobHome, "--armor --export bob@example.org", null));
+            Gpg(BobHome, "--import", Gpg(AliceHome, "--armor --export alice@example.org", null));
+            var bobFingerprint = Gpg(AliceHome, "--with-colons --fingerprint bob@example.org", null).Split('\n').First(l => l.StartsWith("fpr")).Split(':')[9];
+            Gpg(AliceHome, "--quick-lsign-key " + bobFingerprint, null);
             Gpg(AliceHome, "--check-trustdb", null);
             AliceKeyId = Gpg(AliceHome, "--with-colons --list-secret-keys", null).Split('\n').First(l => l.StartsWith("sec")).Split(':')[4];
 
@@ -52,6 +59,15 @@ namespace ExGPG.Tests
             Directory.SetCurrentDirectory(Work);
             Reset();
             Host.Start(typeof(ThisAddIn).Assembly);
+            _messageBoxes = new Dialogs(AnswerMessageBox, true);
+        }
+
+        private void AnswerMessageBox(Form form)
+        {
+            lock (Messages)
+                Messages.Add(Dialogs.MessageText(form));
+            var answer = Dialogs.Find<Button>(form, b => b.Text == MessageAnswer) != null ? MessageAnswer : "OK";
+            Dialogs.Click(form, answer);
         }
 
         public void Reset()
@@ -63,12 +79,15 @@ namespace ExGPG.Tests
             settings.EncryptDefault = false;
             settings.Save();
             GpgFunctions.GpgPath = settings.GpgPath;
+            Messages.Clear();
+            MessageAnswer = null;
         }
 
         private string NewHome(string name)
         {
             var home = Path.Combine(Work, name);
             Directory.CreateDirectory(home);
+            Process.Start("chmod", "700 \"" + home + "\"").WaitForExit();
             File.WriteAllText(Path.Combine(home, "gpg.conf"), "keyid-format long\n");
             Gpg(home, "--passphrase \"\" --quick-gen-key \"" + char.ToUpper(name[0]) + name.Substring(1) + " <" + name + "@example.org>\" future-default default never", null);
             return home;
@@ -126,6 +145,7 @@ namespace ExGPG.Tests
 
         public void Dispose()
         {
+            _messageBoxes.Dispose();
             foreach (var home in new[] { AliceHome, BobHome, CarolHome })
                 Process.Start("gpgconf", "--homedir \"" + home + "\" --kill gpg-agent").WaitForExit();
         }
@@ -138,12 +158,14 @@ namespace ExGPG.Tests
     public sealed class Dialogs : IDisposable
     {
         private readonly Action<Form> _answer;
+        private readonly bool _messageBoxes;
         private readonly System.Threading.Timer _timer;
         private readonly System.Collections.Generic.HashSet<Form> _seen = new System.Collections.Generic.HashSet<Form>();
 
-        public Dialogs(Action<Form> answer)
+        public Dialogs(Action<Form> answer, bool messageBoxes = false)
         {
             _answer = answer;
+            _messageBoxes = messageBoxes;
             _timer = new System.Threading.Timer(Poll, null, 300, 300);
         }
 
@@ -158,7 +180,7 @@ namespace ExGPG.Tests
             {
                 return;
             }
-            foreach (var form in forms.Where(f => f.Visible && f.IsHandleCreated))
+            foreach (var form in forms.Where(f => f.Visible && f.IsHandleCreated && (MessageText(f) != null) == _messageBoxes))
             {
                 lock (_seen)
                 {
