@@ -93,7 +93,7 @@ namespace ExGPG.Tests
             return home;
         }
 
-        /// <summary>Runs this machine's gpg in a keyring; returns its output, or its messages where input is null and it prints none.</summary>
+        /// <summary>Runs this machine's gpg in a keyring and returns what it writes to its output.</summary>
         public static string Gpg(string home, string arguments, string input)
         {
             string error;
