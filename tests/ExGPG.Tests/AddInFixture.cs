@@ -152,7 +152,7 @@ namespace ExGPG.Tests
     }
 
     /// <summary>
-    /// Answers the windows that open while it lives: each new visible form is handed, on its own
+    /// Answers the dialogs that open while it lives: each new modal form is handed, on its own
     /// thread, to the answer, which clicks or closes it as a user would.
     /// </summary>
     public sealed class Dialogs : IDisposable
@@ -180,7 +180,7 @@ namespace ExGPG.Tests
             {
                 return;
             }
-            foreach (var form in forms.Where(f => f.Visible && f.IsHandleCreated && (MessageText(f) != null) == _messageBoxes))
+            foreach (var form in forms.Where(f => f.Visible && f.Modal && (MessageText(f) != null) == _messageBoxes))
             {
                 lock (_seen)
                 {
