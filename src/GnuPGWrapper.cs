@@ -72,11 +72,11 @@ namespace ExGPG
             StringBuilder arguments = new StringBuilder("--batch --yes --no-tty");
             if (!string.IsNullOrEmpty(_homeDirectory))
             {
-                arguments.Append(" --homedir " + Quote(_homeDirectory));
+                arguments.Append(" --homedir " + QuotePath(_homeDirectory));
             }
             if (!string.IsNullOrEmpty(outputFile))
             {
-                arguments.Append(" --output " + Quote(outputFile));
+                arguments.Append(" --output " + QuotePath(outputFile));
             }
 
             switch (command)
@@ -89,7 +89,7 @@ namespace ExGPG
                     arguments.Append(command == Commands.SignAndEncrypt ? " --armor --sign --encrypt" : " --armor --encrypt");
                     foreach (string recipient in recipients)
                     {
-                        arguments.Append(" --recipient " + Quote(recipient));
+                        arguments.Append(" --recipient \"" + recipient + "\"");
                     }
                     break;
                 case Commands.Decrypt:
@@ -102,18 +102,18 @@ namespace ExGPG
 
             if (!string.IsNullOrEmpty(inputFile))
             {
-                arguments.Append(" " + Quote(inputFile));
+                arguments.Append(" " + QuotePath(inputFile));
             }
             if (!string.IsNullOrEmpty(inputFile2))
             {
-                arguments.Append(" " + Quote(inputFile2));
+                arguments.Append(" " + QuotePath(inputFile2));
             }
             return arguments.ToString();
         }
 
-        private static string Quote(string argument)
+        private static string QuotePath(string path)
         {
-            return "\"" + argument.Replace('\\', Path.DirectorySeparatorChar) + "\"";
+            return "\"" + path.Replace('\\', Path.DirectorySeparatorChar) + "\"";
         }
     }
 }
