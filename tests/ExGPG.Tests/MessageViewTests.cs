@@ -63,6 +63,13 @@ namespace ExGPG.Tests
 
             Assert.Equal("doc data", WaitForFile(Path.Combine(_fixture.Work, "opened", "doc" + _name + ".txt")));
             Assert.Equal("inner data", WaitForFile(Path.Combine(_fixture.Work, "opened", "inner" + _name + ".txt")));
+            foreach (var prefix in new[] { "doc", "inner" })
+            {
+                var batFile = Path.Combine(Path.GetTempPath(), prefix + _name + ".txt.bat");
+                for (int i = 0; i < 100 && File.Exists(batFile); i++)
+                    Thread.Sleep(100);
+                Assert.False(File.Exists(batFile));
+            }
         }
 
         private static string WaitForFile(string path)
