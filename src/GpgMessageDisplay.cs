@@ -17,6 +17,8 @@ namespace ExGPG
     internal class GpgMessageDisplay : FormRegionControl
     {
         public MailItem _mail;
+        private static readonly string[] _programExtensions = new[] { ".exe", ".com", ".bat", ".cmd", ".pif", ".scr", ".msi", ".cpl", ".hta", ".jar", ".js", ".jse", ".vbs", ".vbe", ".wsf", ".wsh", ".ps1", ".lnk", ".reg" };
+        private static readonly Dictionary<string, Process> _openedAttachments = new Dictionary<string, Process>();
 
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Label AttachementLabel;
@@ -165,26 +167,34 @@ namespace ExGPG
             if (string.IsNullOrEmpty(fileName))
                 return;
 
+            if (_programExtensions.Contains(Path.GetExtension(fileName).ToLower()) &&
+                MessageBox.Show("Warning, " + fileName + " can run a program on your computer. Open it only if you trust its sender. Do you wish to open it?", "ExGPG", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes)
+                return;
+
             var outputFile = Path.Combine(Path.GetTempPath(), fileName);
             var batFile = outputFile + ".bat";
 
-            if (File.Exists(batFile))
-                //This attachment has already been opened, so don't bother doing anything
+            Process opened;
+            if (_openedAttachments.TryGetValue(batFile, out opened) && !opened.HasExited)
+                //This attachment is still open, so don't bother doing anything
                 return;
+            if (opened != null)
+                opened.Dispose();
 
             if (File.Exists(outputFile))
                 File.Delete(outputFile);
 
             Executor.Execute(() => attach.SavePlain(outputFile));
 
-            //The attachment is opened through a batch file that removes the temporary copy afterwards.
+            //The attachment is opened through a batch file that waits for its viewer, then removes the temporary copy.
             var quotedOutputFile = "\"" + outputFile.Replace("%", "%%") + "\"";
             var quotedBatFile = "\"" + batFile.Replace("%", "%%") + "\"";
-            File.WriteAllText(batFile, quotedOutputFile + Environment.NewLine + "del " + quotedOutputFile + Environment.NewLine + "del " + quotedBatFile);
+            File.WriteAllText(batFile, "start \"\" /wait " + quotedOutputFile + Environment.NewLine + "del " + quotedOutputFile + Environment.NewLine + "del " + quotedBatFile);
 
             var p = new Process();
             p.StartInfo = new ProcessStartInfo("cmd", "/C \"" + batFile + "\"") { UseShellExecute = true, WindowStyle = ProcessWindowStyle.Hidden };
             p.Start();
+            _openedAttachments[batFile] = p;
         }
 
         private void SaveAttachment(ListViewItem listItem)

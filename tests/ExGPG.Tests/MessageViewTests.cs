@@ -55,6 +55,7 @@ namespace ExGPG.Tests
         [Fact]
         public void OpenDecryptsTheFileAndOpensThePlainContent()
         {
+            File.WriteAllText(Path.Combine(Path.GetTempPath(), "doc" + _name + ".txt.bat"), "left from an opening that never ended");
             foreach (var prefix in new[] { "doc", "inner" })
             {
                 Select(prefix);
@@ -69,6 +70,28 @@ namespace ExGPG.Tests
                 for (int i = 0; i < 100 && File.Exists(batFile); i++)
                     Thread.Sleep(100);
                 Assert.False(File.Exists(batFile));
+            }
+        }
+
+        [Fact]
+        public void OpeningAnAttachedProgramAsksFirstAndOpensItOnlyOnYes()
+        {
+            var path = _fixture.WriteMail("alice@example.org", AddInFixture.SentBody(_path), "run" + _name + ".bat", "echo run");
+            using (var window = Host.Open(MailFile.Read(path)))
+            {
+                window.Show();
+                var display = Host.Regions.OfType<GpgMessageDisplay>().Single();
+                Private.Field<ListView>(display, "AttachementListView").Items[0].Selected = true;
+                var open = Private.Field<ToolStripMenuItem>(display, "openToolStripMenuItem");
+
+                _fixture.MessageAnswer = "No";
+                open.PerformClick();
+                Assert.Contains("run" + _name + ".bat can run a program", Assert.Single(_fixture.Messages));
+                Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), "run" + _name + ".bat.bat")));
+
+                _fixture.MessageAnswer = "Yes";
+                open.PerformClick();
+                Assert.Equal("echo run", WaitForFile(Path.Combine(_fixture.Work, "opened", "run" + _name + ".bat")));
             }
         }
 
