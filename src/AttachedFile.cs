@@ -36,7 +36,10 @@ namespace ExGPG.Model
             {
                 string tempFilename = Path.Combine(Path.GetTempPath(), DateTime.Now.Ticks + "_" + Path.GetFileName(_attachment.FileName));
                 _attachment.SaveAsFile(tempFilename);
-                Encryption.DecryptFile(tempFilename, filename);
+                var output = Encryption.DecryptFile(tempFilename, filename);
+                File.Delete(tempFilename);
+                if (output.Result == GpgResult.Error || output.Result == GpgResult.Canceled)
+                    throw new GnuPGException(output.Status);
             }
             else
                 _attachment.SaveAsFile(filename);

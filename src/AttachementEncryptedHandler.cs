@@ -17,7 +17,9 @@ namespace ExGPG.Handlers
             var attachment = item.Attachments.Cast<Outlook.Attachment>().Where(a => Constants.GpgMimeFilenames.Contains(a.FileName)).FirstOrDefault();
             var tempFilename = Path.Combine(Path.GetTempPath(), DateTime.Now.Ticks + "_" + Path.GetFileName(attachment.FileName));
             attachment.SaveAsFile(tempFilename);
-            return Encryption.DecryptFile(tempFilename);
+            var output = Encryption.DecryptFile(tempFilename);
+            File.Delete(tempFilename);
+            return output;
         }
     }
 }

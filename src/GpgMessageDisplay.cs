@@ -280,7 +280,7 @@ namespace ExGPG
                     foreach (ListViewItem listItem in this.AttachementListView.Items)
                     {
                         var attach = (Model.Attached)listItem.Tag;
-                        var savePath = Path.Combine(Path.GetTempPath(), Path.GetFileName(attach.PlainFilename));
+                        var savePath = Path.Combine(Path.GetTempPath(), listItem.Index + "_" + Path.GetFileName(attach.PlainFilename));
                         attach.SavePlain(savePath);
                         saveFiles.Add(savePath, attach.PlainFilename);
                     }

@@ -173,6 +173,22 @@ namespace ExGPG.Tests
         }
 
         [Fact]
+        public void DecryptAndSaveWithAnAttachmentTheOwnKeysCannotDecryptShowsTheErrorAndKeepsTheAttachments()
+        {
+            var ciphertext = AddInFixture.Gpg(_fixture.CarolHome, "--armor --encrypt --recipient carol@example.org", "For Carol.\n");
+            var mail = MailFile.Read(_fixture.WriteMail("alice@example.org", AddInFixture.SentBody(_path), "carol" + _name + ".txt.gpg", ciphertext));
+            using (var window = Host.Open(mail))
+            {
+                window.Show();
+                _fixture.MessageAnswer = "Yes";
+                Host.Regions.OfType<GpgMessageDisplay>().Single().SaveButton.PerformClick();
+            }
+
+            Assert.Contains("decryption failed", _fixture.Messages.Last());
+            Assert.Equal("carol" + _name + ".txt.gpg", mail.Attachments.Cast<Attachment>().Single().FileName);
+        }
+
+        [Fact]
         public void CtrlWheelAndPlusMinusKeysZoomMessageAndStatus()
         {
             var size = _display.MessageTextbox.Font.Size;
