@@ -194,6 +194,12 @@ namespace ExGPG.Model
                 text.AppendLine(property + ": " + value);
         }
 
+        private void AppendParameter(StringBuilder text, string parameter, string value)
+        {
+            //the parameter belongs to the content-type header, the first line written
+            text.Insert(text.ToString().IndexOf(Environment.NewLine), "; " + parameter + "=\"" + value + "\"");
+        }
+
         public string Render()
         {
             StringBuilder result = new StringBuilder();
@@ -213,7 +219,7 @@ namespace ExGPG.Model
                     break;
                 case ContentType.TextPlain:
                     AppendHeader(result, PropertyContentTransferEncoding, ContentEncoding.Base64.Render());
-                    AppendHeader(result, PropertyCharset, "utf8");
+                    AppendParameter(result, PropertyCharset, "utf-8");
                     result.AppendLine();
                     result.AppendLine(Convert.ToBase64String(Encoding.UTF8.GetBytes(this.Text)));
                     break;
@@ -221,7 +227,7 @@ namespace ExGPG.Model
                 case ContentType.MultipartMixed:
                 case ContentType.MultipartSigned:
                 case ContentType.MultipartAlternative:
-                    AppendHeader(result, PropertyBoundary, this.Boundary);
+                    AppendParameter(result, PropertyBoundary, this.Boundary);
                     result.AppendLine();
                     foreach (var item in this.SubItems)
                     {

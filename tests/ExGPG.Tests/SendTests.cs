@@ -51,7 +51,8 @@ namespace ExGPG.Tests
             string status;
             var plain = AddInFixture.Gpg(_fixture.BobHome, "--decrypt", body, out status);
             Assert.Contains("Good signature from \"Alice", status);
-            Assert.Contains("content-type: multipart/mixed", plain);
+            Assert.Contains("content-type: multipart/mixed; boundary=\"", plain);
+            Assert.Contains("content-type: text/plain; charset=\"utf-8\"", plain);
             Assert.Contains("filename: note.txt", plain);
             Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("Secret words.\n")), plain);
             Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("note data")), plain);
