@@ -139,10 +139,10 @@ namespace ExGPG
 
         private bool SignAttachements(Outlook.MailItem item, Outlook.Attachment attachment)
         {
-            // The attachment is saved under its own name in the Personal folder, so an existing
-            // file with that name there is overwritten and then deleted.
-            var sourcePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\" + attachment.FileName;
-            var destinationPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\" + attachment.FileName + ".gpg";
+            // A tick prefix keeps the temporary names apart from files of the same names already
+            // in the Personal folder.
+            var sourcePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\" + DateTime.Now.Ticks + "_" + attachment.FileName;
+            var destinationPath = sourcePath + ".gpg";
 
             attachment.SaveAsFile(sourcePath);
 
@@ -164,7 +164,7 @@ namespace ExGPG
 
             // The signed copy is added next to the original, which stays in the mail, while
             // encryption replaces the original.
-            item.Attachments.Add(destinationPath, Outlook.OlAttachmentType.olByValue, 1, System.IO.Path.GetFileName(destinationPath));
+            item.Attachments.Add(destinationPath, Outlook.OlAttachmentType.olByValue, 1, attachment.FileName + ".gpg");
 
             File.Delete(sourcePath);
             File.Delete(destinationPath);
@@ -199,8 +199,8 @@ namespace ExGPG
 
         private bool EncryptAttachements(Outlook.MailItem item, Outlook.Attachment attachment, bool sign)
         {
-            var sourcePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\" + attachment.FileName;
-            var destinationPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\" + attachment.FileName + ".gpg";
+            var sourcePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\" + DateTime.Now.Ticks + "_" + attachment.FileName;
+            var destinationPath = sourcePath + ".gpg";
 
             attachment.SaveAsFile(sourcePath);
 
@@ -229,7 +229,7 @@ namespace ExGPG
             // The plaintext attachment is removed only after GPG succeeded, so on error the mail
             // still holds its original attachments.
             attachment.Delete();
-            item.Attachments.Add(destinationPath, Outlook.OlAttachmentType.olByValue, 1, System.IO.Path.GetFileName(destinationPath));
+            item.Attachments.Add(destinationPath, Outlook.OlAttachmentType.olByValue, 1, attachment.FileName + ".gpg");
 
             File.Delete(sourcePath);
             File.Delete(destinationPath);
@@ -400,11 +400,17 @@ namespace ExGPG
                 case GpgResult.Canceled:
                     return false;
             }
+            string body = item.Body;
             item.Body = Encoding.Default.GetString(Encoding.GetEncoding(850).GetBytes(output));
 
             // Attachments are signed only after the body signature succeeded, and any attachment
-            // failure makes the whole send fail.
-            return SignAttachements(item);
+            // failure makes the whole send fail with the body as it was.
+            if (SignAttachements(item))
+            {
+                return true;
+            }
+            item.Body = body;
+            return false;
         }
 
         private void ThisAddIn_Startup(object sender, System.EventArgs e)

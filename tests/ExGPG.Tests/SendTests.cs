@@ -23,10 +23,15 @@ namespace ExGPG.Tests
         public void SignClearSignsTheFixedWidthBodyAndAddsSignedCopiesOfTheAttachments()
         {
             var longLine = string.Join(" ", Enumerable.Repeat("word", 30));
-            var path = _fixture.WriteMail("bob@example.org", longLine + "\n", "note.txt", "note data");
+            var name = "note" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".txt";
+            var path = _fixture.WriteMail("bob@example.org", longLine + "\n", name, "note data");
+            var ownFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), name);
+            File.WriteAllText(ownFile, "own data");
 
             var sent = Host.Send(MailFile.Read(path), true, false);
 
+            Assert.Equal("own data", File.ReadAllText(ownFile));
+            File.Delete(ownFile);
             var body = AddInFixture.SentBody(sent);
             Assert.StartsWith("-----BEGIN PGP SIGNED MESSAGE-----", body);
             Assert.Contains(MailItemExtension.FixWidth(longLine), body);
@@ -34,8 +39,8 @@ namespace ExGPG.Tests
             AddInFixture.Gpg(_fixture.AliceHome, "--verify", body, out status);
             Assert.Contains("Good signature from \"Alice", status);
             var folder = Path.GetDirectoryName(sent);
-            Assert.Equal("note data", File.ReadAllText(Path.Combine(folder, "note.txt")));
-            Assert.Equal("note data", AddInFixture.Gpg(_fixture.AliceHome, "--decrypt \"" + Path.Combine(folder, "note.txt.gpg") + "\"", null));
+            Assert.Equal("note data", File.ReadAllText(Path.Combine(folder, name)));
+            Assert.Equal("note data", AddInFixture.Gpg(_fixture.AliceHome, "--decrypt \"" + Path.Combine(folder, name + ".gpg") + "\"", null));
         }
 
         [Fact]
