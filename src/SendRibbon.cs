@@ -76,9 +76,9 @@ namespace ExGPG {
             Outlook.MailItem item = Globals.ThisAddIn.Application.ActiveInspector().CurrentItem as Outlook.MailItem;
 
             if (item != null) {
-                bool sign = item.GetSign() || 
+                bool sign = item.UserProperties[MailItemExtension.SignProperty] != null ? item.GetSign() :
                             Context.Instance.Settings.SignDefault;
-                bool encrypt = item.GetEncrypt() || 
+                bool encrypt = item.UserProperties[MailItemExtension.EncryptProperty] != null ? item.GetEncrypt() :
                                Context.Instance.Settings.EncryptDefault;
 
                 item.SetSign(sign);

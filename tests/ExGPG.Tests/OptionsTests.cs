@@ -115,6 +115,12 @@ namespace ExGPG.Tests
             sent = Host.Send(signOnly, false, true);
             Assert.False(signOnly.GetEncrypt());
             Assert.StartsWith("-----BEGIN PGP SIGNED MESSAGE-----", AddInFixture.SentBody(sent));
+
+            var draft = MailFile.Read(_fixture.WriteMail("bob@example.org", "Words.\n"));
+            draft.SetSign(false);
+            draft.SetEncrypt(false);
+            sent = Host.Send(draft, false, false);
+            Assert.Equal("Words.\n", AddInFixture.SentBody(sent));
         }
     }
 }
