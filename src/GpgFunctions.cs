@@ -71,12 +71,15 @@ namespace ExGPG {
             p.StandardInput.Flush();
             p.StandardInput.Close();
 
+            var errorReader = p.StandardError.ReadToEndAsync();
             string output = p.StandardOutput.ReadToEnd();
-            string error = p.StandardError.ReadToEnd();
+            string error = errorReader.Result;
 
             p.WaitForExit();
+            int exitCode = p.ExitCode;
+            p.Dispose();
 
-            if (!String.IsNullOrEmpty(error)) {
+            if (exitCode != 0) {
                 throw new InvalidOperationException(error);
             }
 

@@ -34,6 +34,7 @@ namespace ExGPG.Tests
             Process.Start("ln", "-sf \"" + Path.Combine(_fixture.Root, "stubs", "gpg4win", "gpg2.exe") + "\" \"" + folder + "\"").WaitForExit();
             ExGpgSettings.Default.UserKeyId = "";
             string[] listed = null;
+            Process.Start("chmod", "755 \"" + _fixture.AliceHome + "\"").WaitForExit();
 
             using (new Dialogs(form =>
             {
@@ -46,6 +47,7 @@ namespace ExGPG.Tests
                 Dialogs.Click(form, "OK");
             }))
                 Host.Menu("ExGPG Options");
+            Process.Start("chmod", "700 \"" + _fixture.AliceHome + "\"").WaitForExit();
 
             Assert.Equal(new[] { _fixture.AliceKeyId }, listed);
             var saved = new ExGpgSettings();
