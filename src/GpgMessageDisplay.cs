@@ -224,7 +224,7 @@ namespace ExGPG
                 }
                 else if(e.Delta < 0)
                 {
-                    this.MessageTextbox.Font = new Font(this.MessageTextbox.Font.FontFamily, this.MessageTextbox.Font.Size - 1, this.MessageTextbox.Font.Style);
+                    this.MessageTextbox.Font = new Font(this.MessageTextbox.Font.FontFamily, Math.Max(1, this.MessageTextbox.Font.Size - 1), this.MessageTextbox.Font.Style);
                     this.StatusTextbox.Font = this.MessageTextbox.Font;
                 }
             }
@@ -238,7 +238,7 @@ namespace ExGPG
                     this.StatusTextbox.Font = this.MessageTextbox.Font;
                     break;
                 case Keys.Subtract:
-                    this.MessageTextbox.Font = new Font(this.MessageTextbox.Font.FontFamily, this.MessageTextbox.Font.Size - 1, this.MessageTextbox.Font.Style);
+                    this.MessageTextbox.Font = new Font(this.MessageTextbox.Font.FontFamily, Math.Max(1, this.MessageTextbox.Font.Size - 1), this.MessageTextbox.Font.Style);
                     this.StatusTextbox.Font = this.MessageTextbox.Font;
                     break;
             }

@@ -55,8 +55,8 @@ namespace ExGPG
          
         public static bool TryCheckSignature(string signatureString, string dataString, out string status)
         {
-            var signaturetempFilename = Path.Combine(Path.GetTempPath(), "data.sig");
-            var datatempFilename = Path.Combine(Path.GetTempPath(), "data");
+            var signaturetempFilename = Path.GetTempFileName();
+            var datatempFilename = Path.GetTempFileName();
             File.WriteAllText(signaturetempFilename, signatureString);
             File.WriteAllText(datatempFilename, dataString);
 

@@ -66,11 +66,13 @@ namespace ExGPG
                 const string closing = "\"";
 
                 // Removes each HYPERLINK field marker together with its quoted target, up to and
-                // including the closing quote.
+                // including the closing quote. A marker with no closing quote is left as it is.
                 while (input.Contains(opening))
                 {
                     var openingIndex = input.IndexOf(opening);
                     var closingIndex = input.IndexOf(closing, openingIndex + opening.Length);
+                    if (closingIndex < 0)
+                        break;
 
                     input = input.Substring(0, openingIndex)
                         + input.Substring(closingIndex + 1);

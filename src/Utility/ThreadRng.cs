@@ -31,7 +31,7 @@ namespace ExGPG.Utility
         /// <summary>
         /// Free running thread control.
         /// </summary>
-        private bool _run;
+        private volatile bool _run;
 
         /// <summary>
         /// Generate thread scheduling entropy.
