@@ -133,6 +133,8 @@ namespace OutlookHost
                         Console.WriteLine(path ?? "Cancelled: the mail was not sent.");
                         return path == null ? 1 : 0;
                     case "open":
+                        // As Windows Forms does on Windows: an exception in an event handler is shown, and the window stays.
+                        System.Windows.Forms.Application.ThreadException += (sender, e) => new ThreadExceptionDialog(e.Exception).ShowDialog();
                         System.Windows.Forms.Application.Run(Open(MailFile.Read(args[2])));
                         return 0;
                     case "menu":
