@@ -59,13 +59,10 @@ namespace ExGPG
         {
             try
             {
-                #region Finished
                 if (Item is Outlook.MailItem)
                 {
-                    Outlook.MailItem mail = (Outlook.MailItem)Item;
-                    ItemHandler handler = new ItemHandler(mail);
+                    new ItemHandler((Outlook.MailItem)Item);
                 }
-                #endregion
             }
             catch (Exception ex)
             {
@@ -77,7 +74,6 @@ namespace ExGPG
         {
             try
             {
-                #region Finished
                 if (Item is Outlook.MailItem)
                 {
                     Outlook.MailItem mail = (Outlook.MailItem)Item;
@@ -100,7 +96,6 @@ namespace ExGPG
                         Cancel = false;
                     }
                 }
-                #endregion
             }
             catch (Exception ex)
             {
@@ -348,9 +343,9 @@ namespace ExGPG
             }
 
             // Remove attachments.
-            foreach (Outlook.Attachment attachemnt in attachements)
+            foreach (Outlook.Attachment attachment in attachements)
             {
-                attachemnt.Delete();
+                attachment.Delete();
             }
 
             return true;
