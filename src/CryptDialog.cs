@@ -87,7 +87,7 @@ namespace ExGPG
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
             this.Name = "CryptDialog";
             this.Text = "ExGPG Action";
-            this.Load += new System.EventHandler(this.frmPassphrase_Load);
+            this.Load += new System.EventHandler(this.CryptDialog_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
 
@@ -107,7 +107,7 @@ namespace ExGPG
             InitializeComponent();
         }
 
-        private void frmPassphrase_Load(object sender, EventArgs e)
+        private void CryptDialog_Load(object sender, EventArgs e)
         {
             CenterToScreen();
         }

@@ -108,7 +108,7 @@ namespace ExGPG
     {
         #region Public Properties
 
-        internal GpgStatusDisplay FormRegion1
+        internal GpgStatusDisplay GpgStatusDisplay
         {
             get
             {

@@ -74,16 +74,16 @@ namespace ExGPG
         public static List<string> GetRecipients(this Outlook.MailItem item)
         {
             var result = new List<string>();
-            foreach (Outlook.Recipient item2 in item.Recipients)
+            foreach (Outlook.Recipient recipient in item.Recipients)
             {
-                var recipient = item2.AddressEntry;
-                if (recipient.AddressEntryUserType == Outlook.OlAddressEntryUserType.olExchangeUserAddressEntry)
+                var addressEntry = recipient.AddressEntry;
+                if (addressEntry.AddressEntryUserType == Outlook.OlAddressEntryUserType.olExchangeUserAddressEntry)
                 {
-                    var exchangeUser = recipient.GetExchangeUser();
+                    var exchangeUser = addressEntry.GetExchangeUser();
                     result.Add(exchangeUser.PrimarySmtpAddress);
                 }
                 else
-                    result.Add(recipient.Address);
+                    result.Add(addressEntry.Address);
             }
             return result;
         }
@@ -91,10 +91,10 @@ namespace ExGPG
         public static List<string> GetRecipientsSimple(this Outlook.MailItem item)
         {
             var result = new List<string>();
-            foreach (Outlook.Recipient item2 in item.Recipients)
+            foreach (Outlook.Recipient recipient in item.Recipients)
             {
-                var recipient = item2.AddressEntry;
-                result.Add(recipient.Address);
+                var addressEntry = recipient.AddressEntry;
+                result.Add(addressEntry.Address);
             }
             return result;
         }

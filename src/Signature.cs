@@ -31,8 +31,8 @@ namespace ExGPG
                 {
                     newData += Environment.NewLine;
                 }
-                string _status;
-                valid = TryCheckSignature(data.Charset.GetString(signature.Data), newData, out _status);
+                string status;
+                valid = TryCheckSignature(data.Charset.GetString(signature.Data), newData, out status);
             }
             return CheckSignature(signature.Charset.GetString(signature.Data), data.OriginalText);
         }
@@ -40,7 +40,7 @@ namespace ExGPG
         public static string CheckSignature(string signatureString, string dataString)
         {
             bool valid = false;
-            string _status = null;
+            string status = null;
             for (int newlineCount = 0; newlineCount < 5 && !valid; newlineCount++)
             {
                 var newData = dataString;
@@ -48,9 +48,9 @@ namespace ExGPG
                 {
                     newData += Environment.NewLine;
                 }
-                valid = TryCheckSignature(signatureString, newData, out _status);
+                valid = TryCheckSignature(signatureString, newData, out status);
             }
-            return _status;
+            return status;
         }
          
         public static bool TryCheckSignature(string signatureString, string dataString, out string status)
