@@ -69,9 +69,6 @@ namespace ExGPG
             {
                 this._mail = (MailItem)this.OutlookItem;
 
-                var attachmentHandler = new Handlers.AttachementEncryptedHandler();
-                var inlineHandler = new Handlers.InlineEncryptedHandler();
-
                 if (EncryptionHandler.Instance.CanHandle(this._mail))
                 {
                     var output = Executor.Execute(() => EncryptionHandler.Instance.Handle(this._mail));
@@ -83,12 +80,12 @@ namespace ExGPG
         private void AddAttachments(IEnumerable<Model.MimeItem> items = null)
         {
             ListViewItem listItem = null;
-            foreach (Attachment orgAttac in this._mail.Attachments)
+            foreach (Attachment attachment in this._mail.Attachments)
             {
-                if (Constants.GpgMimeFilenames.Contains(orgAttac.FileName))
+                if (Constants.GpgMimeFilenames.Contains(attachment.FileName))
                     continue;
 
-                var attach = new Model.AttachedFile(orgAttac);
+                var attach = new Model.AttachedFile(attachment);
                 listItem = new ListViewItem(attach.PlainFilename);
                 listItem.ImageIndex = (int)attach.Type;
                 listItem.Tag = attach;

@@ -8,13 +8,12 @@ namespace ExGPG
     {
         public override bool CanHandle(Outlook.MailItem item)
         {
-            return Firstline(item.Body).ToUpperInvariant().Contains("BEGIN PGP SIGNED MESSAGE");
+            return Firstline(item.Body).ToUpperInvariant().Contains(GpgConst.Signed);
         }
 
         public override GpgOutput Handle(Outlook.MailItem item)
         {
-            var result = Signature.Check(item.Body);
-            return result;
+            return Signature.Check(item.Body);
         }
     }
 }

@@ -74,13 +74,11 @@ namespace ExGPG.Model
                 if (item.Trim().EndsWith("\"") && item.Trim().Contains("=\""))
                 {
                     var itemnew= item.Substring(0, item.Length - 1);
-                    var parts2 = itemnew.Split(new[] { "=\"" }, StringSplitOptions.RemoveEmptyEntries);
-                    parts = parts2.Select(part => part.Trim()).ToArray();
+                    parts = itemnew.Split(new[] { "=\"" }, StringSplitOptions.RemoveEmptyEntries).Select(part => part.Trim()).ToArray();
                 }
                 else 
                 {
-                    var parts2 = item.Split(new[] { ":", "=" }, StringSplitOptions.RemoveEmptyEntries);
-                    parts = parts2.Select(part => part.Trim()).ToArray();
+                    parts = item.Split(new[] { ":", "=" }, StringSplitOptions.RemoveEmptyEntries).Select(part => part.Trim()).ToArray();
                 }
            
                 if (parts.Length >= 2)
